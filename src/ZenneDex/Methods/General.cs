@@ -79,10 +79,9 @@ namespace ZenneDex.Methods
             if (bom[0] == 0xef && bom[1] == 0xbb && bom[2] == 0xbf) return Encoding.UTF8;
             if (bom[0] == 0xff && bom[1] == 0xfe) return Encoding.Unicode; //UTF-16LE
             if (bom[0] == 0xfe && bom[1] == 0xff) return Encoding.BigEndianUnicode; //UTF-16BE
-            // Tested after the UTF-16LE check; this pattern is big-endian UTF-32, while
-            // Encoding.UTF32 is little-endian, whose mark starts FF FE and therefore matches
-            // UTF-16LE above.
-            if (bom[0] == 0 && bom[1] == 0 && bom[2] == 0xfe && bom[3] == 0xff) return Encoding.UTF32;
+            // Tested after the UTF-16LE check; this pattern is the big-endian UTF-32 mark, while
+            // the little-endian one starts FF FE and therefore matches UTF-16LE above.
+            if (bom[0] == 0 && bom[1] == 0 && bom[2] == 0xfe && bom[3] == 0xff) return new UTF32Encoding(true, true);
             return Encoding.ASCII;
         }
 
@@ -134,8 +133,8 @@ namespace ZenneDex.Methods
 
         /// <summary>
         /// Moves items in place rather than replacing the collection so bound views keep the
-        /// instance and get move notifications. IndexOf finds the first equal item, so duplicates
-        /// may not settle in stable order.
+        /// instance and get move notifications. The item to move is searched from position i on,
+        /// past the equal items already moved into place.
         /// </summary>
         public static void Sort<T>(this ObservableCollection<T> source, Comparison<T> comparison)
         {
@@ -144,7 +143,7 @@ namespace ZenneDex.Methods
 
             for (int i = 0; i < sortableList.Count; i++)
             {
-                var oldIndex = source.IndexOf(sortableList[i]);
+                var oldIndex = i + source.Skip(i).ToList().IndexOf(sortableList[i]);
                 source.Move(oldIndex, i);
             }
         }

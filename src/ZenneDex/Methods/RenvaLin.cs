@@ -4,6 +4,7 @@ using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 
 namespace ZenneDex.Methods
 {
@@ -113,8 +114,23 @@ namespace ZenneDex.Methods
             return allLogs.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries).LastOrDefault() ?? "";
         }
 
+        /// <summary>
+        ///     Show the logs in a read-only window that does not block the caller
+        /// </summary>
+        /// <param name="timer">Refresh the text every second, so logs added later appear</param>
         public void ShowLogWindow(bool timer = false)
         {
+            var text = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, Dock = DockStyle.Fill, Text = ShowAllLogs() };
+            var window = new Form { Text = "Log", Width = 800, Height = 500 };
+            window.Controls.Add(text);
+            if (timer)
+            {
+                var refresh = new Timer { Interval = 1000 };
+                refresh.Tick += (sender, e) => text.Text = ShowAllLogs();
+                window.FormClosed += (sender, e) => refresh.Dispose();
+                refresh.Start();
+            }
+            window.Show();
         }
     }
 }

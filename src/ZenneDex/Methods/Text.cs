@@ -123,9 +123,8 @@ namespace ZenneDex.Methods
             // spans and many items remain.
             var r = new TimeSpan(t.Ticks * diff);
 
-            // Hours is only the hour component, so an estimate of a day or more with under one
-            // whole hour left over falls through to the detailed text.
-            if (r.Hours >= 1)
+            // Whole hours of the estimate, days included: a day or more is also over an hour.
+            if (r.TotalHours >= 1)
             {
                 return "> 1 hodina";
             }
