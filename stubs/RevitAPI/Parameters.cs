@@ -309,7 +309,11 @@ namespace Autodesk.Revit.DB
 
         public bool Contains(Definition key) => IndexOf(key) >= 0;
 
-        public Binding get_Item(Definition key) => Contains(key) ? bindings[IndexOf(key)].Value : null;
+        public Binding get_Item(Definition key)
+        {
+            int index = IndexOf(key);
+            return index < 0 ? null : bindings[index].Value;
+        }
 
         /// <summary>
         /// A definition already bound gives false. An external definition is bound through a new
