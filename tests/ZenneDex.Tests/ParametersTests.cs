@@ -140,12 +140,15 @@ namespace ZenneDex.Tests
         }
 
         [Fact]
-        public void CreateProjectParametersFromTextFile_WithAName_BindsOnlyThatDefinition()
+        public void CreateProjectParametersFromTextFile_WithAName_BindsOnlyThatDefinition_AndReportsANameOutsideTheFirstGroup()
         {
             var app = AppWithSharedParameterFile(out var file);
             var doc = new Document(app);
             Assert.True(Parameters.CreateProjectParametersFromTextFile(app, file, Categories(Walls), BuiltInParameterGroup.PG_DATA, "B"));
             Assert.Equal(new[] { "B" }, Bindings(doc).Keys);
+            Assert.False(Parameters.CreateProjectParametersFromTextFile(app, file, Categories(Walls), BuiltInParameterGroup.PG_DATA, "C"));
+            Assert.Equal(new[] { "B" }, Bindings(doc).Keys);
+            Assert.Equal("old.txt", app.SharedParametersFilename);
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace ZenneDex.Tests
         [Fact]
         public void RemoveSpecialChars_ReplacesSeparators_DropsForbiddenCharacters_AndOptionallyDiacritics()
         {
-            Assert.Equal("a_b_c_dé", Text.RemoveSpecialChars(@"a/b\c:d?!*<>|é", false));
+            Assert.Equal("a_b_c_dé", Text.RemoveSpecialChars(@"a/b\c:d?!*<>|""é", false));
             Assert.Equal("a_e", Text.RemoveSpecialChars("a/é", true));
         }
 

@@ -6,21 +6,33 @@ using System;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using System.Drawing;
+using System.Runtime.InteropServices;
 
 namespace ZenneDex.Methods
 {
     public static class Images
     {
         /// <summary>
-        /// The HBITMAP from GetHbitmap is not released here, so each call keeps a GDI handle.
+        /// The HBITMAP from GetHbitmap is deleted once the BitmapSource holds its copy.
         /// </summary>
         public static BitmapSource Bitmap2BitmapSource(Bitmap bitmap, int size)
         {
-            return Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(),
+            var hBitmap = bitmap.GetHbitmap();
+            try
+            {
+                return Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
                              IntPtr.Zero,
                              Int32Rect.Empty,
                              BitmapSizeOptions.FromWidthAndHeight(size, size));
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
         }
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         /// <summary>
         /// Creating a tab that already exists throws, so the failure is ignored and the existing

@@ -75,12 +75,13 @@ namespace ZenneDex.Methods
             }
             else
             {
-                // Only the first group is searched for the name; with no match def is null.
+                // Only the first group is searched for the name; with no match def is null, nothing
+                // is inserted and the method reports false.
                 var def = app.OpenSharedParameterFile().Groups.FirstOrDefault().Definitions.FirstOrDefault(a => a.Name == name) as ExternalDefinition;
                 Binding binding = app.Create.NewInstanceBinding(realCatSet);
                 var doc = new UIApplication(app).ActiveUIDocument.Document;
 
-                var insertedOrNot = doc.ParameterBindings.Insert(def, binding, group);
+                var insertedOrNot = def != null && doc.ParameterBindings.Insert(def, binding, group);
 
                 if (insertedOrNot == false)
                 {
@@ -188,6 +189,9 @@ namespace ZenneDex.Methods
         string guid = "",
         bool setAllow = false)
         {
+            // Set once the temporary file exists, so that whatever happens the application's own
+            // file is put back and both temporary files are deleted.
+            string oldFilePath = null, tempFilePath = null;
             try
             {
                 // Lower-casing matches the lower-case text Revit writes for GUIDs, so the file
@@ -230,10 +234,11 @@ namespace ZenneDex.Methods
                     }
                 }
 
-                var oldFilePath = app.SharedParametersFilename;
+                oldFilePath = app.SharedParametersFilename;
                 // GetTempFileName creates an empty file at its own path; the ".txt" name is a
-                // second, new file, so the empty temp file stays behind.
-                var newFilePath = Path.GetTempFileName() + ".txt";
+                // second, new file, and both are deleted at the end.
+                tempFilePath = Path.GetTempFileName();
+                var newFilePath = tempFilePath + ".txt";
                 // The shared parameter file has to exist before it is assigned and opened, so an
                 // empty file is created and its handle closed at once.
                 using (File.Create(newFilePath)) { }
@@ -314,6 +319,20 @@ namespace ZenneDex.Methods
             catch
             {
                 return false;
+            }
+            finally
+            {
+                if (tempFilePath != null)
+                {
+                    app.SharedParametersFilename = oldFilePath;
+                    try
+                    {
+                        File.Delete(tempFilePath + ".txt");
+                        File.Delete(tempFilePath);
+                    }
+                    catch
+                    { }
+                }
             }
         }
     }

@@ -31,11 +31,10 @@ namespace ZenneDex.Methods
                 {
                     // Deletes this name's logs whose date is more than five days old; for example
                     // a file ending in 20240101 goes once the clock passes midnight on 6 January.
-                    // A file whose name does not parse as a date makes ParseExact throw, which
-                    // skips all cleanup.
+                    // A file whose name does not parse as a date is kept.
                     var listToDelete = Directory.GetFiles(pathWithoutFilename, saveName + "_*.log").Where(a =>
-                        DateTime.ParseExact(Path.GetFileNameWithoutExtension(a).Replace(saveName + "_", ""),
-                            "yyyyMMdd", new DateTimeFormatInfo()).AddDays(5) < DateTime.Now).ToList();
+                        DateTime.TryParseExact(Path.GetFileNameWithoutExtension(a).Replace(saveName + "_", ""),
+                            "yyyyMMdd", new DateTimeFormatInfo(), DateTimeStyles.None, out var date) && date.AddDays(5) < DateTime.Now).ToList();
                     DeleteIfExist(listToDelete);
                 }
                 catch

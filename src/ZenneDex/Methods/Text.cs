@@ -52,6 +52,7 @@ namespace ZenneDex.Methods
             text = text.Replace("<", "");
             text = text.Replace(">", "");
             text = text.Replace("|", "");
+            text = text.Replace("\"", "");
             if (removeDiacritics)
             {
                 return text.RemoveDiacritics();
