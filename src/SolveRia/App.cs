@@ -13,6 +13,7 @@ namespace SolveRia
     using System.Drawing;
     using System.Linq;
     using System.Reflection;
+    using System.Runtime.InteropServices;
     using System.Windows;
     using System.Windows.Interop;
     using System.Windows.Media;
@@ -129,13 +130,24 @@ namespace SolveRia
         public static BitmapSource Bitmap2BitmapSource(Bitmap bitmap, int size)
         {
             // The HBITMAP from GetHbitmap is converted and scaled to a square of the given size in
-            // pixels. For example, 16 gives 16×16.
-            return Imaging.CreateBitmapSourceFromHBitmap(
-            bitmap.GetHbitmap(),
+            // pixels, then deleted. For example, 16 gives 16×16.
+            var hBitmap = bitmap.GetHbitmap();
+            try
+            {
+                return Imaging.CreateBitmapSourceFromHBitmap(
+            hBitmap,
             IntPtr.Zero,
             Int32Rect.Empty,
             BitmapSizeOptions.FromWidthAndHeight(size, size));
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
         }
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
         #endregion
 
         #region Parameters
