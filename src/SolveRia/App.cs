@@ -13,7 +13,6 @@ namespace SolveRia
     using System.Drawing;
     using System.Linq;
     using System.Reflection;
-    using System.Runtime.InteropServices;
     using System.Windows;
     using System.Windows.Interop;
     using System.Windows.Media;
@@ -129,25 +128,10 @@ namespace SolveRia
         /// <returns></returns>
         public static BitmapSource Bitmap2BitmapSource(Bitmap bitmap, int size)
         {
-            // The HBITMAP from GetHbitmap is converted and scaled to a square of the given size in
-            // pixels, then deleted. For example, 16 gives 16×16.
-            var hBitmap = bitmap.GetHbitmap();
-            try
-            {
-                return Imaging.CreateBitmapSourceFromHBitmap(
-            hBitmap,
-            IntPtr.Zero,
-            Int32Rect.Empty,
-            BitmapSizeOptions.FromWidthAndHeight(size, size));
-            }
-            finally
-            {
-                DeleteObject(hBitmap);
-            }
+            // ZenneDex converts the HBITMAP from GetHbitmap, scales it to a square of the given size
+            // in pixels and deletes it. For example, 16 gives 16×16.
+            return Images.Bitmap2BitmapSource(bitmap, size);
         }
-
-        [DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr hObject);
         #endregion
 
         #region Parameters
