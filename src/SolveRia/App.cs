@@ -284,7 +284,7 @@ namespace SolveRia
 
             // The first end connector supplies the marker's orientation and its width and height.
             // For rectangular ducts these are the section sizes.
-            Connector startConnector = ((MEPCurve)duct).ConnectorManager.Connectors.OfType<Connector>().Where(b => b.ConnectorType == ConnectorType.End).FirstOrDefault();
+            Connector startConnector = duct.ConnectorManager.Connectors.OfType<Connector>().Where(b => b.ConnectorType == ConnectorType.End).FirstOrDefault();
             if (startConnector == null)
             {
                 return;
@@ -359,7 +359,7 @@ namespace SolveRia
             {
                 return;
             }
-            MEPSystem mepSystem = ((MEPCurve)(gartetixElement.Host as Duct)).MEPSystem;
+            MEPSystem mepSystem = (gartetixElement.Host as Duct).MEPSystem;
             if (mepSystem == null)
             {
                 return;
@@ -447,7 +447,7 @@ namespace SolveRia
                         // and oval ducts are ignored.
                         List<Duct> addedOrModifiedDucts = elementIds.Select(doc.GetElement).OfType<Duct>().Where(a =>
                         {
-                            Connector startConnector = ((MEPCurve)a).ConnectorManager.Connectors.OfType<Connector>().Where(b => b.ConnectorType == ConnectorType.End).FirstOrDefault();
+                            Connector startConnector = a.ConnectorManager.Connectors.OfType<Connector>().Where(b => b.ConnectorType == ConnectorType.End).FirstOrDefault();
                             if (startConnector == null)
                             {
                                 return false;
@@ -505,12 +505,11 @@ namespace SolveRia
                         // back onto their duct's end or deleted.
                         foreach (FamilyInstance familyInstance in addedOrModifiedGartetixElements)
                         {
-                            if (DeleteFamily(familyInstance, doc, gartetixSymbols, out Duct duct1, out FamilySymbol gartetixSymbol1))
+                            if (DeleteFamily(familyInstance, doc, gartetixSymbols, out Duct hostDuct, out FamilySymbol gartetixSymbol))
                             {
                                 continue;
                             }
-                            FamilyInstance gartetixElement = familyInstance;
-                            CreateOrEditGartetixFamily(duct1, gartetixElement, doc, gartetixSymbol1);
+                            CreateOrEditGartetixFamily(hostDuct, familyInstance, doc, gartetixSymbol);
 
                         }
 
@@ -519,7 +518,7 @@ namespace SolveRia
                         List<FamilyInstance> allGartetixElements = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).OfType<FamilyInstance>().Where(a => a.Symbol.Family.Name == familyName).ToList();
                         foreach (FamilyInstance gartetixElement in allGartetixElements)
                         {
-                            DeleteFamily(gartetixElement, doc, gartetixSymbols, out Duct duct1, out FamilySymbol gartetixSymbol1);
+                            DeleteFamily(gartetixElement, doc, gartetixSymbols, out _, out _);
                         }
                         // Update new ducts
                         if (addedOrModifiedDucts.Count > 0)
@@ -530,7 +529,7 @@ namespace SolveRia
                             // deleted in this pass.
                             foreach (FamilyInstance gartetixElement in allGartetixElements1.Reverse<FamilyInstance>())
                             {
-                                if (DeleteFamily(gartetixElement, doc, gartetixSymbols, out Duct duct1, out FamilySymbol gartetixSymbol1))
+                                if (DeleteFamily(gartetixElement, doc, gartetixSymbols, out _, out _))
                                 {
                                     allGartetixElements1.RemoveAll(a => a.IsValidObject && gartetixElement.IsValidObject && a.Id.IntegerValue == gartetixElement.Id.IntegerValue);
                                 }
