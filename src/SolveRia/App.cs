@@ -55,12 +55,12 @@ namespace SolveRia
 
 
             #region ribbon
-            string tabName = LanguageHelper.GetMessage(1);
+            string panelName = LanguageHelper.GetMessage(1);
             // 新建一个卡片
-            RibbonPanel panel = a.CreateRibbonPanel(tabName);
-            //新建按钮：exsColorButton
+            RibbonPanel panel = a.CreateRibbonPanel(panelName);
+            //新建按钮：settingsButton
             #region 第一个按钮
-            PushButtonData exsColorButton = new PushButtonData(nameof(SolveRia), tabName, DllLocation, typeof(CommandSettings).FullName)
+            PushButtonData settingsButton = new PushButtonData(nameof(SolveRia), panelName, DllLocation, typeof(CommandSettings).FullName)
             {
                 //自定义大图标
                 LargeImage = Bitmap2BitmapSource(Properties.Resources.CC_Gartetix_32x32_3A, 32),
@@ -68,7 +68,7 @@ namespace SolveRia
                 Image = Bitmap2BitmapSource(Properties.Resources.CC_Gartetix_32x32_3A, 16),
                 ToolTip = LanguageHelper.GetMessage(2)
             };
-            panel.AddItem(exsColorButton);
+            panel.AddItem(settingsButton);
             #endregion
 
             #endregion
@@ -140,7 +140,7 @@ namespace SolveRia
         /// ComputeReferences must be true so the duct's solid faces carry References, which
         /// NewFamilyInstance needs to host the marker on a face.
         /// </summary>
-        private static Options op = new Options() { ComputeReferences = true };
+        private static Options geometryOptions = new Options() { ComputeReferences = true };
         public static string RevitVersion = "";
 
         private static string width = LanguageHelper.GetMessage(100);
@@ -160,7 +160,7 @@ namespace SolveRia
         private Document _doc;
         #endregion
 
-        #region EventHendlers
+        #region EventHandlers
 
         // 空闲时选择触发，首选部分
         private void Uiapp_Idling(object sender, IdlingEventArgs e)
@@ -245,9 +245,9 @@ namespace SolveRia
         /// chosen type, or no matching symbol. Both out values are null then. It returns false with
         /// the host duct and matching symbol when the marker is kept.
         /// </summary>
-        public static bool DeleteFamily(FamilyInstance familyInstance, Document doc, List<FamilySymbol> gartetixSymbols, out Duct duct1, out FamilySymbol gartetixSymbol)
+        public static bool DeleteFamily(FamilyInstance familyInstance, Document doc, List<FamilySymbol> gartetixSymbols, out Duct hostDuct, out FamilySymbol gartetixSymbol)
         {
-            duct1 = null;
+            hostDuct = null;
             gartetixSymbol = null;
             if (familyInstance.Host == null || (familyInstance.Host.Id == ElementId.InvalidElementId) || (!(familyInstance.Host is Duct duct) || (!duct.Name.ToLower().Contains(ductTypeName))))
             {
@@ -263,7 +263,7 @@ namespace SolveRia
                 doc.Delete(familyInstance.Id);
                 return true;
             }
-            duct1 = duct;
+            hostDuct = duct;
             return false;
         }
 
@@ -276,7 +276,7 @@ namespace SolveRia
                 return;
             }
 
-            Solid solid = duct.get_Geometry(op).OfType<Solid>().FirstOrDefault();
+            Solid solid = duct.get_Geometry(geometryOptions).OfType<Solid>().FirstOrDefault();
             if (solid is null)
             {
                 return;
@@ -371,37 +371,37 @@ namespace SolveRia
                 return;
             }
 
-            if (!(doc.GetElement(typeId) is MEPSystemType mEPSystemType))
+            if (!(doc.GetElement(typeId) is MEPSystemType mepSystemType))
             {
                 return;
             }
 
-            Autodesk.Revit.DB.Color systemColor = mEPSystemType.LineColor;
-            ElementId sytemPattern = mEPSystemType.LinePatternId;
-            int systemWeight = mEPSystemType.LineWeight;
+            Autodesk.Revit.DB.Color systemColor = mepSystemType.LineColor;
+            ElementId systemPattern = mepSystemType.LinePatternId;
+            int systemWeight = mepSystemType.LineWeight;
 
             OverrideGraphicSettings overrideGraphicSettings = doc.ActiveView.GetElementOverrides(gartetixElement.Id);
-            bool b = false;
+            bool changed = false;
             // An invalid override colour means none is set. Comparing RGB per channel avoids
             // reference comparison of Color objects.
             if (!overrideGraphicSettings.ProjectionLineColor.IsValid || (overrideGraphicSettings.ProjectionLineColor.Blue != systemColor.Blue || overrideGraphicSettings.ProjectionLineColor.Green != systemColor.Green || overrideGraphicSettings.ProjectionLineColor.Red != systemColor.Red))
             {
-                b = true;
+                changed = true;
                 overrideGraphicSettings.SetProjectionLineColor(systemColor);
             }
-            if (overrideGraphicSettings.ProjectionLinePatternId.IntegerValue != sytemPattern.IntegerValue)
+            if (overrideGraphicSettings.ProjectionLinePatternId.IntegerValue != systemPattern.IntegerValue)
             {
-                b = true;
-                overrideGraphicSettings.SetProjectionLinePatternId(sytemPattern);
+                changed = true;
+                overrideGraphicSettings.SetProjectionLinePatternId(systemPattern);
             }
             if (overrideGraphicSettings.ProjectionLineWeight != systemWeight)
             {
-                b = true;
+                changed = true;
                 overrideGraphicSettings.SetProjectionLineWeight(systemWeight);
             }
             // Overrides are written only when something differs, so unchanged markers do not
             // produce document changes.
-            if (b)
+            if (changed)
             {
                 doc.ActiveView.SetElementOverrides(gartetixElement.Id, overrideGraphicSettings);
             }
@@ -461,7 +461,7 @@ namespace SolveRia
                         {
                             // Any failure, such as there being no CurveElement or no SketchPlane,
                             // is caught and RevitVersion keeps its earlier value.
-                            RevitVersion = (from person in elementIds.Select(doc.GetElement).OfType<CurveElement>() select new { person.SketchPlane.Document.Application.VersionNumber }).FirstOrDefault().VersionNumber;
+                            RevitVersion = elementIds.Select(doc.GetElement).OfType<CurveElement>().FirstOrDefault().SketchPlane.Document.Application.VersionNumber;
                         }
                         catch
                         { }
@@ -523,22 +523,22 @@ namespace SolveRia
                         // Update new ducts
                         if (addedOrModifiedDucts.Count > 0)
                         {
-                            List<FamilyInstance> allGartetixElements1 = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).OfType<FamilyInstance>().Where(a => a.Symbol.Family.Name == familyName).ToList();
+                            List<FamilyInstance> remainingGartetixElements = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).OfType<FamilyInstance>().Where(a => a.Symbol.Family.Name == familyName).ToList();
                             // The list is iterated in reverse over a copy, so removing entries
                             // does not disturb the loop. IsValidObject guards against elements
                             // deleted in this pass.
-                            foreach (FamilyInstance gartetixElement in allGartetixElements1.Reverse<FamilyInstance>())
+                            foreach (FamilyInstance gartetixElement in remainingGartetixElements.Reverse<FamilyInstance>())
                             {
                                 if (DeleteFamily(gartetixElement, doc, gartetixSymbols, out _, out _))
                                 {
-                                    allGartetixElements1.RemoveAll(a => a.IsValidObject && gartetixElement.IsValidObject && a.Id.IntegerValue == gartetixElement.Id.IntegerValue);
+                                    remainingGartetixElements.RemoveAll(a => a.IsValidObject && gartetixElement.IsValidObject && a.Id.IntegerValue == gartetixElement.Id.IntegerValue);
                                 }
                             }
                             foreach (Duct duct in addedOrModifiedDucts)
                             {
                                 // An existing marker on this duct is reused. Null here makes
                                 // CreateOrEditGartetixFamily create a new one.
-                                FamilyInstance gartetixElement = allGartetixElements1.FirstOrDefault(a => a.IsValidObject && a.Host != null && a.Host.Id.IntegerValue == duct.Id.IntegerValue);
+                                FamilyInstance gartetixElement = remainingGartetixElements.FirstOrDefault(a => a.IsValidObject && a.Host != null && a.Host.Id.IntegerValue == duct.Id.IntegerValue);
                                 FamilySymbol gartetixSymbol = gartetixSymbols.FirstOrDefault(a => duct.Name.ToLower().Contains(a.Name.ToLower()));
                                 if (gartetixSymbol != null)
                                 {
