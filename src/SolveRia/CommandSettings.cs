@@ -21,8 +21,8 @@ namespace SolveRia
                 .FirstOrDefault(a => a.Name.ToLower().Contains("gartetix"));
 
             var form = new Settings(commandData.Application.ActiveUIDocument.Document);
-            var parentHandle = new WindowInteropHelper(form);
-            parentHandle.Owner = Process.GetCurrentProcess().MainWindowHandle;
+            var interopHelper = new WindowInteropHelper(form);
+            interopHelper.Owner = Process.GetCurrentProcess().MainWindowHandle;
 
             form.ShowDialog();
 

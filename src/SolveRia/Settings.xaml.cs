@@ -54,8 +54,7 @@ namespace SolveRia
             bool enable = Properties.Settings.Default.AppEnable;
             Properties.Settings.Default.AppEnable = false;
 
-            string path = Path.GetDirectoryName(App.DllLocation);
-            path = Path.Combine(@"C:\ProgramData\Autodesk\ApplicationPlugins\SolveRia", "Families");
+            string path = Path.Combine(@"C:\ProgramData\Autodesk\ApplicationPlugins\SolveRia", "Families");
             if (App.Lang == LanguageType.English_USA)
                 path = Path.Combine(path, "ENU");
             else
@@ -71,20 +70,16 @@ namespace SolveRia
             foreach (var file in Directory.GetFiles(path))
                 if (file.ToLower().EndsWith(".rvt"))
                 {
-                    UIApplication app=new UIApplication(this._doc.Application);
-                    UIDocument uiDoc=new UIDocument(this._doc);
-                    View activeView=uiDoc.ActiveGraphicalView;
+                    Document templateDoc = this._doc.Application.OpenDocumentFile(file);
 
-                    Document host = app.Application.OpenDocumentFile(file);
-
-                    List<Duct> elems = new FilteredElementCollector(host).OfClass(typeof(Duct)).OfType<Duct>().ToList();
+                    List<Duct> elems = new FilteredElementCollector(templateDoc).OfClass(typeof(Duct)).OfType<Duct>().ToList();
                     // Matches the exact type name or the name followed by an underscore, so "X"
                     // takes "X_1" but not "X1".
                     elems = elems.Where(a => a.DuctType.Name == typeName || a.DuctType.Name.StartsWith(typeName + "_")).ToList();
 
-                    List<FamilySymbol> elemsFam = new FilteredElementCollector(host).OfClass(typeof(FamilySymbol)).OfType<FamilySymbol>().Where(a => a.Name == typeName || a.Name.StartsWith(typeName + "_")).ToList();
+                    List<FamilySymbol> elemsFam = new FilteredElementCollector(templateDoc).OfClass(typeof(FamilySymbol)).OfType<FamilySymbol>().Where(a => a.Name == typeName || a.Name.StartsWith(typeName + "_")).ToList();
 
-                    var sc =new FilteredElementCollector(host).OfClass(typeof(View)).OfType<ViewSchedule>().FirstOrDefault(a => a.Name.ToLower().Contains("gartetix"));
+                    var sc =new FilteredElementCollector(templateDoc).OfClass(typeof(View)).OfType<ViewSchedule>().FirstOrDefault(a => a.Name.ToLower().Contains("gartetix"));
 
                     CopyPasteOptions options = new CopyPasteOptions();
                     options.SetDuplicateTypeNamesHandler(new CopyHandler());
@@ -118,7 +113,7 @@ namespace SolveRia
                         {
                             // Each template duct is copied only to bring its type in; the copied
                             // duct is deleted right away, leaving the type.
-                            this._doc.Delete(ElementTransformUtils.CopyElements(host, new List<ElementId>() { el }, this._doc, null, options));
+                            this._doc.Delete(ElementTransformUtils.CopyElements(templateDoc, new List<ElementId>() { el }, this._doc, null, options));
                         }
                         this._doc.Regenerate();
 
@@ -138,13 +133,13 @@ namespace SolveRia
                         if (elemsF.Count > 0)
                         {
                             // Skipped when the list is empty.
-                            ElementTransformUtils.CopyElements(host, elemsF, this._doc,
+                            ElementTransformUtils.CopyElements(templateDoc, elemsF, this._doc,
                                 Autodesk.Revit.DB.Transform.Identity, options);
                         }
 
                         if (sc != null)
                         {
-                            ElementTransformUtils.CopyElements(host, new List<ElementId> { sc.Id }, this._doc, null, options).FirstOrDefault();
+                            ElementTransformUtils.CopyElements(templateDoc, new List<ElementId> { sc.Id }, this._doc, null, options).FirstOrDefault();
 
                             this._doc.Regenerate();
                         }
@@ -152,7 +147,7 @@ namespace SolveRia
                     }
 
                     // The template is closed without saving.
-                    host.Close(false);
+                    templateDoc.Close(false);
                     break;
                 }
 
@@ -160,26 +155,22 @@ namespace SolveRia
         }
         private void BtnLoad1_Click(object sender, RoutedEventArgs e)
         {
-            var s = "GARTETIX A2 Deco";
-            LoadType(s);
+            LoadType("GARTETIX A2 Deco");
         }
 
         private void BtnLoad2_Click(object sender, RoutedEventArgs e)
         {
-            var s = "GARTETIX Apta, A2 Apta, A1 Apta";
-            LoadType(s);
+            LoadType("GARTETIX Apta, A2 Apta, A1 Apta");
         }
 
         private void BtnLoad3_Click(object sender, RoutedEventArgs e)
         {
-            var s = "GARTETIX Neto, GARTETIX A2 Neto";
-            LoadType(s);
+            LoadType("GARTETIX Neto, GARTETIX A2 Neto");
         }
 
         private void BtnLoad4_Click(object sender, RoutedEventArgs e)
         {
-            var s = "GARTETIX Plus R, GARTETIX A2 Plus";
-            LoadType(s);
+            LoadType("GARTETIX Plus R, GARTETIX A2 Plus");
         }
 
         private class CopyHandler : IDuplicateTypeNamesHandler
