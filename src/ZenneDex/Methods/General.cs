@@ -170,8 +170,7 @@ namespace ZenneDex.Methods
 
         public static List<FamilySymbol> GetSymbolsFromFamily(this Family family)
         {
-            var a = family.GetFamilySymbolIds().Select(x => family.Document.GetElement(x) as FamilySymbol);
-            return a.ToList();
+            return family.GetFamilySymbolIds().Select(x => family.Document.GetElement(x) as FamilySymbol).ToList();
         }
 
         public static Dictionary<string, object> GetAllProperties(this object obj)

@@ -212,8 +212,8 @@ namespace ZenneDex.Methods
 
                 // When a binding with the same name already exists, only its categories and kind
                 // are replaced and no new definition is made.
-                var bm = new UIApplication(app).ActiveUIDocument.Document.ParameterBindings as BindingMap;
-                var itor = bm.ForwardIterator() as DefinitionBindingMapIterator;
+                var bm = new UIApplication(app).ActiveUIDocument.Document.ParameterBindings;
+                var itor = bm.ForwardIterator();
                 itor.Reset();
                 while (itor.MoveNext())
                 {
